@@ -293,6 +293,7 @@ namespace GS2Downloader
             StreamWriter sw = new StreamWriter(fs);
 
             UTM utm = new UTM();
+            utm.Ellipsoid_Name_index = Properties.Settings.Default.Elipsoide;
             // Audio files get a fixed 24-byte binary header of six little-endian words instead of
             // text.
             if ((file.GetMeasType() & 0xF0) == 0x20)//audio note
@@ -389,6 +390,7 @@ namespace GS2Downloader
 
             FileStream fs;
             UTM utm = new UTM();
+            utm.Ellipsoid_Name_index = Properties.Settings.Default.Elipsoide;
             if (datFile)
                 fs = new FileStream(Properties.Settings.Default.DownloadDirectory + "/" + filename, FileMode.Create, FileAccess.Write);
             else
@@ -461,7 +463,7 @@ namespace GS2Downloader
                 case 1:
                     sw.WriteLine("Station\tProfile\tDate\t" +
                         hPos + 
-                        "K\teU\teTh\tDR\t" + rois+"\tNote" + serviceHeader);
+                        "K\teU\teTh\tDR\t" + rois + "Note\t" + serviceHeader);
                     if (!datFile)
                     {
                         if (Properties.Settings.Default.usenGy)
@@ -473,7 +475,7 @@ namespace GS2Downloader
                 case 2:
                     sw.WriteLine("Depth\tBorehole\tDate\t" + 
                         hPos +
-                        "K\teU\teTh\tDR\t" + rois + "\tNote"+ serviceHeader);
+                        "K\teU\teTh\tDR\t" + rois + "Note\t" + serviceHeader);
                     if (!datFile)
                     {
                         if (Properties.Settings.Default.usenGy)
@@ -485,7 +487,7 @@ namespace GS2Downloader
                 case 3:
                     sw.WriteLine( "Point\tDate\t" +
                         hPos +
-                        "K\teU\teTh\tDR\t" + rois+"\tNote" + serviceHeader);
+                        "K\teU\teTh\tDR\t" + rois + "Note\t" + serviceHeader);
                     if (!datFile)
                     {
                         if (Properties.Settings.Default.usenGy)
@@ -1139,9 +1141,10 @@ namespace GS2Downloader
                                         else if (line[0] == 'S' && line[1] == '1')
                                         {
                                             // S1 has a 16-bit address in characters 4 to 7, and
-                                            // its data starts at byte 4.
+                                            // its data starts at byte 4, so count - 3 bytes are
+                                            // data.
                                             int len = Convert.ToByte(line[2].ToString() +
-                                                        line[3].ToString(), 16) - 3 - 1;
+                                                        line[3].ToString(), 16) - 2 - 1;
                                             int address = Convert.ToUInt16(line[4].ToString() +
                                                             line[5].ToString() + line[6].ToString() +
                                                             line[7].ToString(), 16);
@@ -1159,8 +1162,10 @@ namespace GS2Downloader
                                         }
                                         else if (line[0] == 'S' && line[1] == '3')
                                         {
+                                            // S3 has a 4-byte address, so count - 5 bytes are
+                                            // data.
                                             int len = Convert.ToByte(line[2].ToString() +
-                                                        line[3].ToString(), 16) - 3 - 1;
+                                                        line[3].ToString(), 16) - 4 - 1;
                                             // Only characters 6 to 11 are read, which are the low
                                             // 24 bits of the 32-bit S3 address. Data starts at
                                             // byte 6.
@@ -1518,6 +1523,8 @@ namespace GS2Downloader
             // Without a device at start-up, the application exits.
             if (SpectrometerConnect() == false)
                 Application.Exit();
+            else
+                connectionTimer.Start();
         }
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)

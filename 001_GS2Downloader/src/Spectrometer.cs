@@ -195,9 +195,8 @@ namespace GS2Downloader
             if (device.IsOpen == false) return null;
             
             fileCount = GetNumOfFiles(device, deviceGS2K);
-            // A failed count returns int.MaxValue, not zero, and would fail the array allocation
-            // below.
-            if (fileCount == 0)
+            // A failed count returns int.MaxValue, which is refused here like zero.
+            if (fileCount == 0 || fileCount == int.MaxValue)
                 return null;
             
             GetFilesIndexes(device, ref fileIndexes);
