@@ -125,7 +125,7 @@ static class Ui
         foreach (int i in indexes) Files(form).SetItemChecked(i, true);
     }
 
-    public static string Download(MainForm form, string name)
+    public static string Downloaded(string name)
     {
         return Path.Combine(GS2Downloader.Properties.Settings.Default.DownloadDirectory, name);
     }
