@@ -26,12 +26,16 @@ static class Ui
 
     public static object Call(object o, string method, params object[] args)
     {
-        return o.GetType().GetMethod(method, All).Invoke(o, args);
+        Type t = o.GetType();
+        while (t.GetMethod(method, All) == null) t = t.BaseType;
+        return t.GetMethod(method, All).Invoke(o, args);
     }
 
     public static T Get<T>(object o, string field)
     {
-        return (T)o.GetType().GetField(field, All).GetValue(o);
+        Type t = o.GetType();
+        while (t.GetField(field, All) == null) t = t.BaseType;
+        return (T)t.GetField(field, All).GetValue(o);
     }
 
     public static void Click(object form, string handler)
