@@ -73,5 +73,14 @@ namespace GS2Downloader
             InitializeComponent();
             cbElipsoide.Items.AddRange(ellipsoids);
         }
+
+        /// <summary>
+        /// MainForm sets only rbUtm; Lat / Long is the other choice of its group.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            rbLatLong.Checked = !rbUtm.Checked;
+            base.OnShown(e);
+        }
     }
 }

@@ -74,27 +74,27 @@ namespace SpectrumViewer
 			// lblMeasTime
 			// 
 			this.lblMeasTime.AutoSize = true;
-			this.lblMeasTime.Location = new System.Drawing.Point(480, 12);
+			this.lblMeasTime.Location = new System.Drawing.Point(480, 32);
 			this.lblMeasTime.Name = "lblMeasTime";
 			this.lblMeasTime.Text = "Measure time:";
 			// 
 			// lblType
 			// 
 			this.lblType.AutoSize = true;
-			this.lblType.Location = new System.Drawing.Point(480, 32);
+			this.lblType.Location = new System.Drawing.Point(480, 52);
 			this.lblType.Name = "lblType";
 			this.lblType.Text = "Type:";
 			// 
 			// lblHZoom
 			// 
 			this.lblHZoom.AutoSize = true;
-			this.lblHZoom.Location = new System.Drawing.Point(480, 54);
+			this.lblHZoom.Location = new System.Drawing.Point(245, 76);
 			this.lblHZoom.Name = "lblHZoom";
 			this.lblHZoom.Text = "Zoom H:";
 			// 
 			// nudHZoom
 			// 
-			this.nudHZoom.Location = new System.Drawing.Point(535, 52);
+			this.nudHZoom.Location = new System.Drawing.Point(300, 74);
 			this.nudHZoom.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
 			this.nudHZoom.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
 			this.nudHZoom.Name = "nudHZoom";
@@ -106,13 +106,13 @@ namespace SpectrumViewer
 			// lblVZoom
 			// 
 			this.lblVZoom.AutoSize = true;
-			this.lblVZoom.Location = new System.Drawing.Point(590, 54);
+			this.lblVZoom.Location = new System.Drawing.Point(355, 76);
 			this.lblVZoom.Name = "lblVZoom";
 			this.lblVZoom.Text = "V:";
 			// 
 			// nudVZoom
 			// 
-			this.nudVZoom.Location = new System.Drawing.Point(610, 52);
+			this.nudVZoom.Location = new System.Drawing.Point(375, 74);
 			this.nudVZoom.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
 			this.nudVZoom.Maximum = new decimal(new int[] { 16, 0, 0, 0 });
 			this.nudVZoom.Name = "nudVZoom";
@@ -124,9 +124,9 @@ namespace SpectrumViewer
 			// pnlSpectrum
 			// 
 			this.pnlSpectrum.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-			this.pnlSpectrum.Location = new System.Drawing.Point(245, 82);
+			this.pnlSpectrum.Location = new System.Drawing.Point(245, 102);
 			this.pnlSpectrum.Name = "pnlSpectrum";
-			this.pnlSpectrum.Size = new System.Drawing.Size(500, 366);
+			this.pnlSpectrum.Size = new System.Drawing.Size(500, 346);
 			this.pnlSpectrum.TabIndex = 4;
 			this.pnlSpectrum.Paint += new System.Windows.Forms.PaintEventHandler(this.pnlSpectrum_Paint);
 			// 
