@@ -31,6 +31,15 @@ public class DownloadTests
         return lines[first + row].Split('\t')[Array.IndexOf(lines[names].Split('\t'), column)];
     }
 
+    /// <summary>
+    /// The channels of the first spectrum in a .sp file.
+    /// </summary>
+    static float[] Spectrum(string[] sp)
+    {
+        int spectrum = Array.IndexOf(sp, "Spectrum[1024]:");
+        return sp.Skip(spectrum + 1).Take(1024).Select(l => float.Parse(l.Trim())).ToArray();
+    }
+
     [Fact]
     public void Downloading_from_the_2K_writes_assay_dose_rate_and_audio_files()
     {
@@ -59,9 +68,8 @@ public class DownloadTests
         Assert.Equal("10|1|64|ditch", string.Join("|", new[] { "Station", "Profile", "DR", "Note" }.Select(c => Cell(road, 1, c))));
 
         string[] sp = Lines("ROAD.sp");
-        int spectrum = Array.IndexOf(sp, "Spectrum[1024]:");
-        Assert.Equal(new[] { "Station:\t0", "Profile:\t1" }, sp.Skip(spectrum - 4).Take(2));
-        float[] channels = sp.Skip(spectrum + 1).Take(1024).Select(l => float.Parse(l.Trim())).ToArray();
+        Assert.Equal(new[] { "Station:\t0", "Profile:\t1" }, sp.Skip(Array.IndexOf(sp, "Spectrum[1024]:") - 4).Take(2));
+        float[] channels = Spectrum(sp);
         Assert.Equal(160, Array.IndexOf(channels, channels.Max()));
 
         Assert.Equal("90", Cell(Lines("DOSE.dr"), 1, "DR"));
@@ -87,9 +95,7 @@ public class DownloadTests
         Assert.Equal("49.20576|16.61315|1.2|40.25|top", string.Join("|", new[] { "Latitude", "Longitude", "K", "DR", "Note" }.Select(c => Cell(hill, 0, c))));
         Assert.Equal("25|3|tree", string.Join("|", new[] { "Station", "Profile", "Note" }.Select(c => Cell(Lines("FIELD.as"), 1, c))));
 
-        string[] sp = Lines("HILL.sp");
-        int spectrum = Array.IndexOf(sp, "Spectrum[1024]:");
-        float[] channels = sp.Skip(spectrum + 1).Take(1024).Select(l => float.Parse(l.Trim())).ToArray();
+        float[] channels = Spectrum(Lines("HILL.sp"));
         Assert.Equal(150, Array.IndexOf(channels, channels.Max()));
         Assert.Equal(0, channels[1023]);
         Assert.Equal("80.25", Cell(Lines("DRATE.dr"), 1, "DR"));

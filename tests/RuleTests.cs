@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using FTD2XX_NET;
 using GS2Downloader;
@@ -6,22 +7,22 @@ using Xunit;
 
 public class RuleTests
 {
-    static FTDI Open(string model)
+    /// <summary>
+    /// The program's device and the file headers that it listed on connecting.
+    /// </summary>
+    static FTDI Open(string model, out List<File> files)
     {
-        Ui.Device(model);
-        MainForm form = new MainForm();
-        Assert.True(form.SpectrometerPresent());
+        MainForm form = Ui.Start(model);
+        files = Ui.Get<List<File>>(form, "FileList");
         return Ui.Get<FTDI>(form, "device");
     }
 
     [Fact]
     public void The_II_point_record_gives_its_values_and_the_next_address()
     {
-        FTDI device = Open("II");
+        List<File> files;
+        FTDI device = Open("II", out files);
         Spectrometer spectrometer = new Spectrometer();
-        int count = 0;
-        int[] indexes = new int[1000];
-        File[] files = spectrometer.GetFileHeaders(device, ref count, ref indexes, false);
         DataPoint first = spectrometer.GetDataPoint(device, files[1].GetDataAddress(), 0, 60, false);
         Assert.Equal("49°12.4'N", first.GPS_Latitude_external);
         Assert.Equal("gate", first.Note);
@@ -35,12 +36,10 @@ public class RuleTests
     [Fact]
     public void The_2K_point_record_gives_GPS_probe_status_and_ROI_slots()
     {
-        FTDI device = Open("2K");
+        List<File> files;
+        FTDI device = Open("2K", out files);
+        Assert.Equal(4, files.Count);
         Spectrometer spectrometer = new Spectrometer();
-        int count = 0;
-        int[] indexes = new int[1000];
-        File[] files = spectrometer.GetFileHeaders(device, ref count, ref indexes, true);
-        Assert.Equal(4, count);
         DataPoint p = spectrometer.GetDataPoint(device, files[0].GetDataAddress(), 0, 120, true);
         Assert.Equal("4912.3400N|01636.7800E|249.5|7|1", string.Join("|", p.GPS_Latitude_internal, p.GPS_Longitude_internal, p.GPS_Altitude_internal, p.GPS_Sattelites_internal, p.GPS_FixQuality_internal));
         Assert.Equal("4912.3456N|250.1|080200", string.Join("|", p.GPS_Latitude_external, p.GPS_Altitude_external, p.GPS_Time_external));

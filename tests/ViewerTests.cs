@@ -15,6 +15,11 @@ public class ViewerTests
     /// </summary>
     const string Older = "Measure:\tPoint\nLocality:\tHill\nNote:\told\nTime:\t60 s\nCalibration:\t1\nStabilization:\t1\n\nPoint:\t7\nK:\t1\nU:\t1\nNote:\tp\nSpectrum[512]:\n";
 
+    /// <summary>
+    /// The older format's point with one peak, on line 100 of its 256.
+    /// </summary>
+    static readonly string OlderPeak = Older + string.Concat(Enumerable.Range(0, 256).Select(i => "\t" + (i == 100 ? 50 : 1) + "\n")) + "\n";
+
     static string Folder(string model, int file)
     {
         GS2Downloader.MainForm form = Ui.Start(model);
@@ -106,7 +111,7 @@ public class ViewerTests
     public void A_file_in_the_older_format_shows_its_512_channels()
     {
         string folder = Ui.Temp();
-        System.IO.File.WriteAllText(Path.Combine(folder, "old.sp"), Older + string.Concat(Enumerable.Range(0, 256).Select(i => "\t" + (i == 100 ? 50 : 1) + "\n")) + "\n");
+        System.IO.File.WriteAllText(Path.Combine(folder, "old.sp"), OlderPeak);
         Viewer viewer = Open(folder, "old.sp");
         Assert.Equal("Locality: Hill", Label(viewer, "lblLocality"));
         Assert.Equal("Measure time: 60 s", Label(viewer, "lblMeasTime"));
@@ -132,7 +137,7 @@ public class ViewerTests
     public void Changing_the_zoom_changes_the_drawing()
     {
         string folder = Ui.Temp();
-        System.IO.File.WriteAllText(Path.Combine(folder, "old.sp"), Older + string.Concat(Enumerable.Range(0, 256).Select(i => "\t" + (i == 100 ? 50 : 1) + "\n")));
+        System.IO.File.WriteAllText(Path.Combine(folder, "old.sp"), OlderPeak);
         Viewer viewer = Open(folder, "old.sp");
         int height = Height(Draw(viewer, 512), 0);
         Ui.Get<NumericUpDown>(viewer, "nudHZoom").Value = 2;
