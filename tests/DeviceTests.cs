@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -37,6 +38,17 @@ public class DeviceTests
         Assert.Equal(new[] { before[1] }.Concat(before.Skip(3)), Items(form));
         Assert.Equal(before.Length - 2, Stored(form, model));
         Assert.False(new Spectrometer().DeleteFile(Ui.Get<FTDI>(form, "device"), 1));
+    }
+
+    [Fact]
+    public void Connect_lists_the_files_that_the_device_holds_now()
+    {
+        MainForm form = Ui.Start("2K");
+        string[] before = Items(form);
+        Assert.True(new Spectrometer().DeleteFile(Ui.Get<FTDI>(form, "device"), Ui.Get<int[]>(form, "filein")[0]));
+        Ui.Click(form, "btnConnect_Click");
+        Assert.Equal(before.Skip(1), Items(form));
+        Assert.Equal("ROAD", Ui.Get<List<GS2Downloader.File>>(form, "FileList")[0].GetFilename());
     }
 
     /// <summary>
@@ -135,6 +147,9 @@ public class DeviceTests
             Assert.Equal(3, Items(form).Length);
             string saved = System.IO.File.ReadAllText(path);
             System.IO.File.Delete(path);
+            int count = 0;
+            int[] indexes = new int[1000];
+            Assert.Null(new Spectrometer().GetFileHeaders(Ui.Get<FTDI>(form, "device"), ref count, ref indexes, false));
             Ui.Check(form, 0);
             Ui.Answer(Ui.Press(DialogResult.OK), Ui.Press(DialogResult.OK), Ui.Press(DialogResult.OK));
             Stopwatch clock = Stopwatch.StartNew();

@@ -129,6 +129,7 @@ public class ViewerTests
         Ui.Answer(Ui.Press(DialogResult.OK));
         Ui.Get<ListBox>(viewer, "lbFiles").SelectedItem = "bad.sp";
         Assert.Equal("The file is not a spectrum file.", Ui.Seen.Single());
+        new FileStream(Path.Combine(folder, "bad.sp"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         Assert.Equal("Note: old", Label(viewer, "lblNote"));
         Assert.Equal(1, Ui.Get<ListBox>(viewer, "lbPoints").Items.Count);
     }

@@ -97,6 +97,7 @@ namespace GS2Downloader
                 }
                 catch
                 {
+                    return false;
                 }
             }
             return true;
@@ -151,15 +152,14 @@ namespace GS2Downloader
             // The call fills fileCount and filein. filein[i] is the value DeleteFiles passes to
             // DeleteFile for list item i.
             File[] fileinfo1 = spectrometer.GetFileHeaders(device, ref fileCount, ref filein, deviceGS2K);
-            // With no files the method returns before clearing, so listOfFiles keeps whatever it
-            // showed.
+            // Both lists are cleared first, so FileList[i] matches fileinfo1[i] and a device
+            // with no files shows none.
+            FileList.Clear();
+            listOfFiles.Items.Clear();
             if (fileCount == 0)
                 return;
-            listOfFiles.Items.Clear();
             for (int i = 0; i < fileCount; i++)
             {
-                // FileList is appended to, not replaced. FileList[i] matches fileinfo1[i] only
-                // when FileList was empty on entry.
                 FileList.Add(fileinfo1[i]);
                 string title = FileList[i].GetFilename();
 
@@ -638,9 +638,9 @@ namespace GS2Downloader
                             else
                                 sw.Write("\t");
                     if(data[i].containsAudioNote)
-                        sw.Write("\t" + data[i].Note + " + audio" + "\t", ni);
+                        sw.Write("\t" + data[i].Note + " + audio" + "\t");
                     else
-                        sw.Write("\t" + data[i].Note + "\t", ni);
+                        sw.Write("\t" + data[i].Note + "\t");
                     // The field order here must match serviceHeader and serviceUnit, which have 37
                     // columns each. A new field needs an entry in all three.
                     if(deviceGS2K && data[i].Service_enable)

@@ -108,11 +108,10 @@ namespace GS2Downloader
                 else return false;
 
                 if (buffer[0] != (byte)0xA3) return false;
-                
+                return true;
             }
 
-            // When the device is not open this still reports success without sending anything.
-            return true;
+            return false;
         }
 
         public int GetNumOfFiles(FTDI device, bool is_deviceGS2K)

@@ -57,7 +57,9 @@ namespace SpectrumViewer
 			// because IndexOf returns -1 and -1 + 1 = 0.
 			filename = file.Substring(file.LastIndexOf('\\') + 1);
 			string readLine;
-			StreamReader reader = new StreamReader(file);
+			// The file is read whole and closed at once, so a refused or broken file is not left
+			// open.
+			StreamReader reader = new StreamReader(new MemoryStream(System.IO.File.ReadAllBytes(file)));
 
 			// Every list is reset so that reading a second file does not mix in points from the
 			// first.
