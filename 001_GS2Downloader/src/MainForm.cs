@@ -290,7 +290,7 @@ namespace GS2Downloader
             string filename = file.GetFilename() + "." + extension;
 
             FileStream fs = new FileStream(Properties.Settings.Default.DownloadDirectory + "/" + filename, FileMode.Create, FileAccess.Write);
-            StreamWriter sw = new StreamWriter(fs);
+            using StreamWriter sw = new StreamWriter(fs);
 
             UTM utm = new UTM();
             utm.Ellipsoid_Name_index = Properties.Settings.Default.Elipsoide;
@@ -395,7 +395,7 @@ namespace GS2Downloader
                 fs = new FileStream(Properties.Settings.Default.DownloadDirectory + "/" + filename, FileMode.Create, FileAccess.Write);
             else
                 fs = new FileStream(Properties.Settings.Default.DownloadDirectory + "/" + filename, FileMode.Append, FileAccess.Write);
-            StreamWriter sw = new StreamWriter(fs);
+            using StreamWriter sw = new StreamWriter(fs);
             List<DataPoint> data = file.GetData();
             string hPos = Properties.Settings.Default.useUtm ? "Northing\tEasting\t" : "Latitude\tLongitude\t";
             string unit = Properties.Settings.Default.useUtm ? "[m]\t[m]\t" : "[deg]\t[deg]\t";
@@ -700,7 +700,7 @@ namespace GS2Downloader
                 return;
             string filename = file.GetFilename() + "." + extension;
             FileStream fs = new FileStream(Properties.Settings.Default.DownloadDirectory + "/" + filename, FileMode.Append, FileAccess.Write);
-            StreamWriter sw = new StreamWriter(fs);
+            using StreamWriter sw = new StreamWriter(fs);
             List<DataPoint> data = file.GetData();
             for (int i = 0; i < data.Count; i++)
             {
@@ -750,7 +750,7 @@ namespace GS2Downloader
             string filename = file.GetFilename();
             filename = filename + "." + extension;
             FileStream fs = new FileStream(Properties.Settings.Default.DownloadDirectory + "/" + filename, FileMode.Append, FileAccess.Write);
-            StreamWriter sw = new StreamWriter(fs);
+            using StreamWriter sw = new StreamWriter(fs);
             List<DataPoint> data = file.GetData();
             for(int i=0;i<data.Count;i++)
             for (int j = 0; j < data[i].spectrum_channels; j++)
