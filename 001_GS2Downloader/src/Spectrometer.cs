@@ -140,7 +140,7 @@ namespace GS2Downloader
                     device.Read(buffer, 10, ref bytecount);
                     if (buffer[0] != (byte)0xE0) return int.MaxValue;
                     // GS2K replies carry three 16-bit counts, all added together into one total.
-                    return (buffer[3]&0xff) * 256 + (buffer[4]&0xff) + (buffer[5]&0xff) * 256 + (buffer[6]&0xff) + (buffer[7]&0xff) * 256 + (buffer[8]&0xff); ;
+                    return (buffer[3]&0xff) * 256 + (buffer[4]&0xff) + (buffer[5]&0xff) * 256 + (buffer[6]&0xff) + (buffer[7]&0xff) * 256 + (buffer[8]&0xff);
                 }
 
             }
@@ -232,15 +232,15 @@ namespace GS2Downloader
             {
                 ASCIIEncoding encoding = new ASCIIEncoding();
 
-                byte Rigth_IsValid = buffer[i * 104 + 1];
-                String Local_Object = encoding.GetString(buffer, i * 104 + 2, 22);
-                String Survey_title = encoding.GetString(buffer, i * 104 + 24, 22);
-                String Locality = encoding.GetString(buffer, i * 104 + 46, 22);
-                float Const_gain = System.BitConverter.ToSingle(buffer, i * 104 + 68);
-                Int16 k_peak_shift = System.BitConverter.ToInt16(buffer, i * 104 + 72);
-                UInt32 k_peak_ch = System.BitConverter.ToUInt32(buffer, i * 104 + 74);
-                UInt32 DataCRC = System.BitConverter.ToUInt32(buffer, i * 104 + 84);
-                String Operator_ID = encoding.GetString(buffer, i * 104 + 88, 8);
+                byte type = buffer[i * 104 + 1];
+                String filename = encoding.GetString(buffer, i * 104 + 2, 22);
+                String locality = encoding.GetString(buffer, i * 104 + 24, 22);
+                String note = encoding.GetString(buffer, i * 104 + 46, 22);
+                float step = System.BitConverter.ToSingle(buffer, i * 104 + 68);
+                Int16 measTime = System.BitConverter.ToInt16(buffer, i * 104 + 72);
+                UInt32 dataPtr = System.BitConverter.ToUInt32(buffer, i * 104 + 74);
+                UInt32 sn = System.BitConverter.ToUInt32(buffer, i * 104 + 84);
+                String fw = encoding.GetString(buffer, i * 104 + 88, 8);
                 DateTime time;
                 // Time bytes are stored as hour, minute, second, day, month, year-since-2000 at
                 // record offsets 96..101; ToChar reads two bytes, and the mask keeps only the low
@@ -248,10 +248,9 @@ namespace GS2Downloader
                 // replaced by DateTime(0).
                 try { time = new DateTime((System.BitConverter.ToChar(buffer, i * 104 + 101) & 0xff) + 2000, (System.BitConverter.ToChar(buffer, i * 104 + 100) & 0xff), (System.BitConverter.ToChar(buffer, i * 104 + 99) & 0xff), (System.BitConverter.ToChar(buffer, i * 104 + 96) & 0xff), (System.BitConverter.ToChar(buffer, i * 104 + 97) & 0xff), (System.BitConverter.ToChar(buffer, i * 104 + 98) & 0xff)); }
                 catch { time = new DateTime(0); }
-                // A 0xFFFF marker at offset 102 means no stabilization data was stored with the
-                // file.
-                bool stab_in_file = (System.BitConverter.ToUInt16(buffer, i * 104 + 102) != 0xffff) ? true : false;
-                result[i] = new File(i * 104, Local_Object, Survey_title, Locality, Rigth_IsValid, Const_gain, k_peak_shift, DataCRC, Operator_ID, k_peak_ch, time, stab_in_file);
+                // A 0xFFFF marker at offset 102 means no audio note was stored with the file.
+                bool containsAudioNote = (System.BitConverter.ToUInt16(buffer, i * 104 + 102) != 0xffff) ? true : false;
+                result[i] = new File(i * 104, filename, locality, note, type, step, measTime, sn, fw, dataPtr, time, containsAudioNote);
             }
             return result;
         }
@@ -282,54 +281,54 @@ namespace GS2Downloader
                 device.Read(buffer, Math.Min((uint)length + 1, (uint)buffer.Length), ref bytecount);
                 ASCIIEncoding encoding = new ASCIIEncoding();
 
-                byte Rigth_IsValid;
-                String Local_Object;
-                String Survey_title;
-                String Locality;
-                float Const_gain;
-                Int16 k_peak_shift;
-                UInt32 k_peak_ch;
-                UInt32 DataCRC = 0;
-                String Operator_ID;
+                byte type;
+                String filename;
+                String locality;
+                String note;
+                float step;
+                Int16 measTime;
+                UInt32 dataPtr;
+                UInt32 sn = 0;
+                String fw;
                 DateTime time;
-                bool stab_in_file;
+                bool containsAudioNote;
                 
                 if (deviceGS2K)
                 {
-                    Rigth_IsValid = buffer[1];
-                    Local_Object = encoding.GetString(buffer, 2, 22);
-                    Survey_title = encoding.GetString(buffer, 24, 22);
-                    Locality = encoding.GetString(buffer, 46, 22);
-                    Const_gain = System.BitConverter.ToSingle(buffer, 68);
-                    k_peak_shift = System.BitConverter.ToInt16(buffer, 72);
-                    k_peak_ch = System.BitConverter.ToUInt32(buffer, 74);
-                    DataCRC = System.BitConverter.ToUInt32(buffer, 84);
-                    Operator_ID = encoding.GetString(buffer, 88, 8);
+                    type = buffer[1];
+                    filename = encoding.GetString(buffer, 2, 22);
+                    locality = encoding.GetString(buffer, 24, 22);
+                    note = encoding.GetString(buffer, 46, 22);
+                    step = System.BitConverter.ToSingle(buffer, 68);
+                    measTime = System.BitConverter.ToInt16(buffer, 72);
+                    dataPtr = System.BitConverter.ToUInt32(buffer, 74);
+                    sn = System.BitConverter.ToUInt32(buffer, 84);
+                    fw = encoding.GetString(buffer, 88, 8);
                     try { time = new DateTime((System.BitConverter.ToChar(buffer, 101) & 0xff) + 2000, (System.BitConverter.ToChar(buffer, 100) & 0xff), (System.BitConverter.ToChar(buffer, 99) & 0xff), (System.BitConverter.ToChar(buffer, 96) & 0xff), (System.BitConverter.ToChar(buffer, 97) & 0xff), (System.BitConverter.ToChar(buffer, 98) & 0xff)); }
                     catch { time = new DateTime(0); }    
-                    stab_in_file = (System.BitConverter.ToUInt16(buffer, 102) != 0xffff) ? true : false;
+                    containsAudioNote = (System.BitConverter.ToUInt16(buffer, 102) != 0xffff) ? true : false;
                 }
                 else
                 {
-                    Rigth_IsValid = buffer[1];
-                    Local_Object = encoding.GetString(buffer, 2, 12);
-                    Survey_title = encoding.GetString(buffer, 14, 16);
-                    Locality = encoding.GetString(buffer, 30, 16);
-                    Const_gain = System.BitConverter.ToSingle(buffer, 46);
-                    k_peak_shift = System.BitConverter.ToInt16(buffer, 50);
-                    k_peak_ch = System.BitConverter.ToUInt32(buffer, 52);
+                    type = buffer[1];
+                    filename = encoding.GetString(buffer, 2, 12);
+                    locality = encoding.GetString(buffer, 14, 16);
+                    note = encoding.GetString(buffer, 30, 16);
+                    step = System.BitConverter.ToSingle(buffer, 46);
+                    measTime = System.BitConverter.ToInt16(buffer, 50);
+                    dataPtr = System.BitConverter.ToUInt32(buffer, 52);
                     
-                    // Older records of 64 bytes or less carry no data CRC, which then stays 0.
+                    // Older records of 64 bytes or less carry no serial number, which then stays 0.
                     if (length > 64)
-                        DataCRC = System.BitConverter.ToUInt32(buffer, 62);
+                        sn = System.BitConverter.ToUInt32(buffer, 62);
                         
-                    Operator_ID = "";
+                    fw = "";
                     time = new DateTime(0);
-                    stab_in_file = false;
+                    containsAudioNote = false;
            
                 }
                 
-                return new File(index, Local_Object, Survey_title, Locality, Rigth_IsValid, Const_gain, k_peak_shift, DataCRC, Operator_ID, k_peak_ch, time, stab_in_file);
+                return new File(index, filename, locality, note, type, step, measTime, sn, fw, dataPtr, time, containsAudioNote);
             }
 
             return null;
@@ -514,62 +513,60 @@ namespace GS2Downloader
 
                 if (deviceGS2K)
                 {
-                    byte type2 = (byte)buffer[0];
-                    float natural_gamma_dose = System.BitConverter.ToSingle(buffer, 1);
-                    Int16 k_peak_shift = System.BitConverter.ToInt16(buffer, 5);
-                    String gps_longitude_1 = GetGPS_String(buffer, 7, 14);
-                    String gps_longitude_2 = GetGPS_String(buffer, 21, 15);
-                    String UTC_1 = GetGPS_String(buffer, 36, 8);
-                    String UTC_2 = GetGPS_String(buffer, 44, 9);
-                    String gps_longitude_1_unit = GetGPS_String(buffer, 53, 3);
-                    String gps_longitude_2_unit = GetGPS_String(buffer, 56, 2);
-                    String gps_latitude_1 = GetGPS_String(buffer, 58, 14);
-                    String gps_latitude_2 = GetGPS_String(buffer, 72, 15);
-                    String UTC_date_1 = GetGPS_String(buffer, 87, 8);
-                    String UTC_date_2 = GetGPS_String(buffer, 95, 9);
-                    String gps_latitude_1_unit = GetGPS_String(buffer, 104, 3);
-                    String gps_latitude_2_unit = GetGPS_String(buffer, 107, 2);
-                    String filename = encoding.GetString(buffer, 109, 22);
-                    filename = filename.Substring(0, filename.IndexOf('\0'));
+                    float point = System.BitConverter.ToSingle(buffer, 1);
+                    Int16 profile = System.BitConverter.ToInt16(buffer, 5);
+                    String latitude_int = GetGPS_String(buffer, 7, 14);
+                    String longitude_int = GetGPS_String(buffer, 21, 15);
+                    String altitude_int = GetGPS_String(buffer, 36, 8);
+                    String gps_time_int = GetGPS_String(buffer, 44, 9);
+                    String gps_sattelites_int = GetGPS_String(buffer, 53, 3);
+                    String gps_fix_quality_int = GetGPS_String(buffer, 56, 2);
+                    String latitude_ext = GetGPS_String(buffer, 58, 14);
+                    String longitude_ext = GetGPS_String(buffer, 72, 15);
+                    String altitude_ext = GetGPS_String(buffer, 87, 8);
+                    String gps_time_ext = GetGPS_String(buffer, 95, 9);
+                    String gps_sattelites_ext = GetGPS_String(buffer, 104, 3);
+                    String gps_fix_quality_ext = GetGPS_String(buffer, 107, 2);
+                    String note = encoding.GetString(buffer, 109, 22);
+                    note = note.Substring(0, note.IndexOf('\0'));
                     // Unlike the header parsers, an invalid date here is not caught and throws out
                     // of this method.
                     DateTime time = new DateTime((System.BitConverter.ToChar(buffer, 136) & 0xff) + 2000, (System.BitConverter.ToChar(buffer, 135) & 0xff), (System.BitConverter.ToChar(buffer, 134) & 0xff), (System.BitConverter.ToChar(buffer, 131) & 0xff), (System.BitConverter.ToChar(buffer, 132) & 0xff), (System.BitConverter.ToChar(buffer, 133) & 0xff));
 
-                    Concentration natural_conc;
-                    natural_conc.K = System.BitConverter.ToSingle(buffer, 137);
-                    natural_conc.U = System.BitConverter.ToSingle(buffer, 141);
-                    natural_conc.Th = System.BitConverter.ToSingle(buffer, 145);
-                    natural_conc.DR = System.BitConverter.ToSingle(buffer, 149);
-                    UInt32 data_CRC = System.BitConverter.ToUInt32(buffer, 153);
-                    UInt32 checksum = System.BitConverter.ToUInt32(buffer, 157);
-                    bool stab_in_file = (System.BitConverter.ToUInt16(buffer, 161) != 0xffff) ? true : false;
+                    Concentration conc;
+                    conc.K = System.BitConverter.ToSingle(buffer, 137);
+                    conc.U = System.BitConverter.ToSingle(buffer, 141);
+                    conc.Th = System.BitConverter.ToSingle(buffer, 145);
+                    conc.DR = System.BitConverter.ToSingle(buffer, 149);
+                    UInt32 nextPtr = System.BitConverter.ToUInt32(buffer, 153);
+                    bool containsAudioNote = (System.BitConverter.ToUInt16(buffer, 161) != 0xffff) ? true : false;
                     probe_status probe_report;
                     probe_report = GetProbeStatus(buffer, 163);
 
-                    Int16 spectra_count = System.BitConverter.ToInt16(buffer, 327);
+                    Int16 spectrum_channels = System.BitConverter.ToInt16(buffer, 327);
                     // Each spectrum channel is four bytes starting at offset 329; the count is
                     // checked so channel reads stay inside the 10000-byte buffer.
-                    if (spectra_count < 0 || spectra_count * 4 + 329 > buffer.Length) return null;
-                    float[] KData = new float[spectra_count];
-                    UInt32[] rawData = new UInt32[spectra_count];
+                    if (spectrum_channels < 0 || spectrum_channels * 4 + 329 > buffer.Length) return null;
+                    float[] spectrum = new float[spectrum_channels];
+                    UInt32[] audio = new UInt32[spectrum_channels];
                 
-                    for (int i = 0; i < spectra_count; i++)
+                    for (int i = 0; i < spectrum_channels; i++)
                     {
-                        // The same four bytes are kept both as a float and as a raw 32-bit value.
-                        KData[i] = System.BitConverter.ToSingle(buffer, i * 4 + 329);
-                        rawData[i] = System.BitConverter.ToUInt32(buffer, i * 4 + 329);
+                        // The same four bytes are kept as a spectrum float and as a raw audio word.
+                        spectrum[i] = System.BitConverter.ToSingle(buffer, i * 4 + 329);
+                        audio[i] = System.BitConverter.ToUInt32(buffer, i * 4 + 329);
                     }
 
-                    float[] trigger_value = new float[10];
+                    float[] roi_cps = new float[10];
                     for (int i = 0; i < 10; i++)
                     {
-                        // Trigger values and the ROI table sit at fixed offsets from 8521
-                        // regardless of spectra_count.
-                        trigger_value[i] = System.BitConverter.ToSingle(buffer, i * 4 + 8520 + 1);
+                        // ROI count rates and the ROI table sit at fixed offsets from 8521
+                        // regardless of spectrum_channels.
+                        roi_cps[i] = System.BitConverter.ToSingle(buffer, i * 4 + 8520 + 1);
                     }
 
                     roi_table_t[] roi_table = new roi_table_t[10];
-                    // 8521 + 40 = 8561; ten ROI entries of 22 bytes follow, and the raw flag is at
+                    // 8521 + 40 = 8561; ten ROI entries of 22 bytes follow, and the service flag is at
                     // 8561 + 220 = 8781.
                     const int roi_table_first_item = 8521 + 10 * 4;
                     for (int i = 0; i < 10; i++)
@@ -580,54 +577,48 @@ namespace GS2Downloader
                         roi_table[i].name = roi_table[i].name.Substring(0, roi_table[i].name.IndexOf('\0'));
                     }
 
-                    bool raw = (buffer[roi_table_first_item + 22*10] != 0 ? true : false);
+                    bool service_enable = (buffer[roi_table_first_item + 22*10] != 0 ? true : false);
 
-                    return new DataPoint(natural_gamma_dose, k_peak_shift, gps_longitude_1, gps_longitude_2, UTC_1, UTC_2, gps_longitude_1_unit, gps_longitude_2_unit,
-                                            gps_latitude_1, gps_latitude_2, UTC_date_1, UTC_date_2, gps_latitude_1_unit, gps_latitude_2_unit, filename, time, natural_conc, data_CRC, stab_in_file, spectra_count, KData,  rawData, probe_report, trigger_value, roi_table, raw);
+                    return new DataPoint(point, profile, latitude_int, longitude_int, altitude_int, gps_time_int, gps_sattelites_int, gps_fix_quality_int,
+                                            latitude_ext, longitude_ext, altitude_ext, gps_time_ext, gps_sattelites_ext, gps_fix_quality_ext, note, time, conc, nextPtr, containsAudioNote, spectrum_channels, spectrum,  audio, probe_report, roi_cps, roi_table, service_enable);
                 }
                 else
                 {
-                    byte type2 = (byte)buffer[0];
-                    float natural_gamma_dose = System.BitConverter.ToSingle(buffer, 1);
-                    Int16 k_peak_shift = System.BitConverter.ToInt16(buffer, 5);
-                    String gps1 = GetGPS_String(buffer, 7, 16);
-                    String gps2 = GetGPS_String(buffer, 23, 16);
-                    String filename = encoding.GetString(buffer, 39, 16);
-                    filename = filename.Substring(0, filename.IndexOf('\0'));
+                    float point = System.BitConverter.ToSingle(buffer, 1);
+                    Int16 profile = System.BitConverter.ToInt16(buffer, 5);
+                    String latitude = GetGPS_String(buffer, 7, 16);
+                    String longitude = GetGPS_String(buffer, 23, 16);
+                    String note = encoding.GetString(buffer, 39, 16);
+                    note = note.Substring(0, note.IndexOf('\0'));
                     DateTime time = new DateTime((System.BitConverter.ToChar(buffer, 60) & 0xff) + 2000, (System.BitConverter.ToChar(buffer, 59) & 0xff), (System.BitConverter.ToChar(buffer, 58) & 0xff), (System.BitConverter.ToChar(buffer, 55) & 0xff), (System.BitConverter.ToChar(buffer, 56) & 0xff), (System.BitConverter.ToChar(buffer, 57) & 0xff));
 
-                    Concentration natural_conc;
-                    natural_conc.K = System.BitConverter.ToSingle(buffer, 61);
-                    natural_conc.U = System.BitConverter.ToSingle(buffer, 65);
-                    natural_conc.Th = System.BitConverter.ToSingle(buffer, 69);
-                    natural_conc.DR = System.BitConverter.ToSingle(buffer, 73);
-                    UInt32 data_CRC = System.BitConverter.ToUInt32(buffer, 77);
+                    Concentration conc;
+                    conc.K = System.BitConverter.ToSingle(buffer, 61);
+                    conc.U = System.BitConverter.ToSingle(buffer, 65);
+                    conc.Th = System.BitConverter.ToSingle(buffer, 69);
+                    conc.DR = System.BitConverter.ToSingle(buffer, 73);
+                    UInt32 nextPtr = System.BitConverter.ToUInt32(buffer, 77);
+
+                    // Non-GS2K spectra always have 1024 channels; 1024 * 4 + 85 = 4181 bytes fit
+                    // in the buffer.
+                    float[] spectrum = new float[1024];
 
                     // Reply lengths of 89 or 4185 include an extra 4-byte checksum at 81, which
                     // moves the spectrum to offset 85.
                     if ((len == 89) || (len == 4185))
                     {
-                        UInt32 checksum = System.BitConverter.ToUInt32(buffer, 81);
-                    }
-
-                    // Non-GS2K spectra always have 1024 channels; 1024 * 4 + 85 = 4181 bytes fit
-                    // in the buffer.
-                    float[] KData = new float[1024];
-
-                    if ((len == 89) || (len == 4185))
-                    {
                         for (int i = 0; i < 1024; i++)
-                            KData[i] = System.BitConverter.ToSingle(buffer, i * 4 + 85);
+                            spectrum[i] = System.BitConverter.ToSingle(buffer, i * 4 + 85);
                     }
                     else
                     {
                         for (int i = 0; i < 1024; i++)
-                            KData[i] = System.BitConverter.ToSingle(buffer, i * 4 + 81);
+                            spectrum[i] = System.BitConverter.ToSingle(buffer, i * 4 + 81);
                     }
 
                     probe_status probe_report = new probe_status();
 
-                    return new DataPoint(natural_gamma_dose, k_peak_shift, "", "", "", "", "", "", gps1, gps2, "", "", "", "", filename, time, natural_conc, data_CRC, false, 1024, KData, null, probe_report, null, null, false);
+                    return new DataPoint(point, profile, "", "", "", "", "", "", latitude, longitude, "", "", "", "", note, time, conc, nextPtr, false, 1024, spectrum, null, probe_report, null, null, false);
                 }
             }
 
