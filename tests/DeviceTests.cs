@@ -45,7 +45,7 @@ public class DeviceTests
     {
         MainForm form = Ui.Start("2K");
         string[] before = Items(form);
-        Assert.True(new Spectrometer().DeleteFile(Ui.Get<FTDI>(form, "device"), Ui.Get<int[]>(form, "filein")[0]));
+        Assert.True(new Spectrometer().DeleteFile(Ui.Get<FTDI>(form, "device"), Ui.Get<int[]>(form, "fileIndexes")[0]));
         Ui.Click(form, "btnConnect_Click");
         Assert.Equal(before.Skip(1), Items(form));
         Assert.Equal("ROAD", Ui.Get<List<GS2Downloader.File>>(form, "FileList")[0].GetFilename());

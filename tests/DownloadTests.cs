@@ -44,7 +44,7 @@ public class DownloadTests
     public void Downloading_from_the_2K_writes_assay_dose_rate_and_audio_files()
     {
         MainForm form = Ui.Start("2K");
-        Ui.Click(form, "btnDownloadAll_Click");
+        Ui.Click(form, "btnSelectAll_Click");
         Download(form);
 
         string[] quarry = Lines("QUARRY.as");
@@ -84,7 +84,7 @@ public class DownloadTests
     public void Downloading_from_the_II_writes_assay_and_dose_rate_files()
     {
         MainForm form = Ui.Start("II");
-        Ui.Click(form, "btnDownloadAll_Click");
+        Ui.Click(form, "btnSelectAll_Click");
         Download(form);
 
         string[] hill = Lines("HILL.as");

@@ -35,9 +35,9 @@ public class StartTests
     public void Select_all_and_select_none_check_and_clear_the_list()
     {
         MainForm form = Ui.Start("II");
-        Ui.Click(form, "btnDownloadAll_Click");
+        Ui.Click(form, "btnSelectAll_Click");
         Assert.Equal(3, Ui.Files(form).CheckedIndices.Count);
-        Ui.Click(form, "btnDeleteAll_Click");
+        Ui.Click(form, "btnSelectNone_Click");
         Assert.Empty(Ui.Files(form).CheckedIndices);
     }
 
@@ -72,7 +72,7 @@ public class StartTests
             seen.cbTimeSynchro.Checked = true;
             f.DialogResult = DialogResult.OK;
         });
-        Ui.Click(form, "prioToolStripMenuItem_Click");
+        Ui.Click(form, "programOptionsToolStripMenuItem_Click");
         Settings.Default.Reload();
         Assert.True(Settings.Default.useUtm);
         Assert.Equal(3, Settings.Default.Elipsoide);
@@ -85,7 +85,7 @@ public class StartTests
             seen.rbnGy.Checked = true;
             f.DialogResult = DialogResult.Cancel;
         });
-        Ui.Click(form, "prioToolStripMenuItem_Click");
+        Ui.Click(form, "programOptionsToolStripMenuItem_Click");
         Settings.Default.Reload();
         Assert.Equal(3, Settings.Default.Elipsoide);
         Assert.False(Settings.Default.usenGy);

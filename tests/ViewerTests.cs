@@ -79,7 +79,7 @@ public class ViewerTests
     {
         GS2Downloader.MainForm form = Ui.Start("2K");
         string folder = GS2Downloader.Properties.Settings.Default.DownloadDirectory;
-        Ui.Click(form, "button2_Click");
+        Ui.Click(form, "btnRunSV_Click");
         Stopwatch clock = Stopwatch.StartNew();
         Process viewer = null;
         while (viewer == null && clock.ElapsedMilliseconds < 5000)

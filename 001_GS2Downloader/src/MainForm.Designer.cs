@@ -52,7 +52,7 @@ namespace GS2Downloader
             this.progressBar1 = new System.Windows.Forms.ProgressBar();
             this.label6 = new System.Windows.Forms.Label();
             this.btnDeleteSelected = new System.Windows.Forms.Button();
-            this.btnSelectNonel = new System.Windows.Forms.Button();
+            this.btnSelectNone = new System.Windows.Forms.Button();
             this.lblUpgradeStatus = new System.Windows.Forms.Label();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.btnRunSV = new System.Windows.Forms.Button();
@@ -62,7 +62,7 @@ namespace GS2Downloader
             this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.optionsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.prioToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.programOptionsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.upgradeDeviceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -233,7 +233,7 @@ namespace GS2Downloader
             this.btnSelectAll.TabIndex = 9;
             this.btnSelectAll.Text = "Select all";
             this.btnSelectAll.UseVisualStyleBackColor = true;
-            this.btnSelectAll.Click += new System.EventHandler(this.btnDownloadAll_Click);
+            this.btnSelectAll.Click += new System.EventHandler(this.btnSelectAll_Click);
             // 
             // btnDownloadSelected
             // 
@@ -279,16 +279,16 @@ namespace GS2Downloader
             this.btnDeleteSelected.UseVisualStyleBackColor = true;
             this.btnDeleteSelected.Click += new System.EventHandler(this.btnDeleteSelected_Click);
             // 
-            // btnSelectNonel
+            // btnSelectNone
             // 
-            this.btnSelectNonel.Enabled = false;
-            this.btnSelectNonel.Location = new System.Drawing.Point(184, 90);
-            this.btnSelectNonel.Name = "btnSelectNonel";
-            this.btnSelectNonel.Size = new System.Drawing.Size(130, 23);
-            this.btnSelectNonel.TabIndex = 14;
-            this.btnSelectNonel.Text = "Select none";
-            this.btnSelectNonel.UseVisualStyleBackColor = true;
-            this.btnSelectNonel.Click += new System.EventHandler(this.btnDeleteAll_Click);
+            this.btnSelectNone.Enabled = false;
+            this.btnSelectNone.Location = new System.Drawing.Point(184, 90);
+            this.btnSelectNone.Name = "btnSelectNone";
+            this.btnSelectNone.Size = new System.Drawing.Size(130, 23);
+            this.btnSelectNone.TabIndex = 14;
+            this.btnSelectNone.Text = "Select none";
+            this.btnSelectNone.UseVisualStyleBackColor = true;
+            this.btnSelectNone.Click += new System.EventHandler(this.btnSelectNone_Click);
             // 
             // lblUpgradeStatus
             // 
@@ -304,7 +304,7 @@ namespace GS2Downloader
             this.groupBox1.Controls.Add(this.lblUpgradeStatus);
             this.groupBox1.Controls.Add(this.progressBar1);
             this.groupBox1.Controls.Add(this.btnDirectoryChange);
-            this.groupBox1.Controls.Add(this.btnSelectNonel);
+            this.groupBox1.Controls.Add(this.btnSelectNone);
             this.groupBox1.Controls.Add(this.btnDeleteSelected);
             this.groupBox1.Controls.Add(this.label5);
             this.groupBox1.Controls.Add(this.btnDownloadSelected);
@@ -326,7 +326,7 @@ namespace GS2Downloader
             this.btnRunSV.TabIndex = 19;
             this.btnRunSV.Text = "Start Spectrum Viewer";
             this.btnRunSV.UseVisualStyleBackColor = true;
-            this.btnRunSV.Click += new System.EventHandler(this.button2_Click);
+            this.btnRunSV.Click += new System.EventHandler(this.btnRunSV_Click);
             // 
             // menuStrip1
             // 
@@ -372,18 +372,18 @@ namespace GS2Downloader
             // optionsToolStripMenuItem
             // 
             this.optionsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.prioToolStripMenuItem,
+            this.programOptionsToolStripMenuItem,
             this.upgradeDeviceToolStripMenuItem});
             this.optionsToolStripMenuItem.Name = "optionsToolStripMenuItem";
             this.optionsToolStripMenuItem.Size = new System.Drawing.Size(61, 20);
             this.optionsToolStripMenuItem.Text = "&Options";
             // 
-            // prioToolStripMenuItem
+            // programOptionsToolStripMenuItem
             // 
-            this.prioToolStripMenuItem.Name = "prioToolStripMenuItem";
-            this.prioToolStripMenuItem.Size = new System.Drawing.Size(165, 22);
-            this.prioToolStripMenuItem.Text = "&Program Options";
-            this.prioToolStripMenuItem.Click += new System.EventHandler(this.prioToolStripMenuItem_Click);
+            this.programOptionsToolStripMenuItem.Name = "programOptionsToolStripMenuItem";
+            this.programOptionsToolStripMenuItem.Size = new System.Drawing.Size(165, 22);
+            this.programOptionsToolStripMenuItem.Text = "&Program Options";
+            this.programOptionsToolStripMenuItem.Click += new System.EventHandler(this.programOptionsToolStripMenuItem_Click);
             // 
             // upgradeDeviceToolStripMenuItem
             // 
@@ -460,7 +460,7 @@ namespace GS2Downloader
         public System.Windows.Forms.ProgressBar progressBar1;
         private System.Windows.Forms.Label label6;
         private System.Windows.Forms.Button btnDeleteSelected;
-        private System.Windows.Forms.Button btnSelectNonel;
+        private System.Windows.Forms.Button btnSelectNone;
         private System.Windows.Forms.Button button1;
         private System.Windows.Forms.Label lblUpgradeStatus;
         private System.Windows.Forms.GroupBox groupBox1;
@@ -471,7 +471,7 @@ namespace GS2Downloader
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem optionsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem prioToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem programOptionsToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem upgradeDeviceToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem;
         private System.Windows.Forms.Button btnRunSV;

@@ -19,7 +19,7 @@ namespace GS2Downloader
         /// <summary>
         /// Filled by GetFileHeaders; maps a list index to the value passed to DeleteFile.
         /// </summary>
-        private int[] filein = new int[1000];
+        private int[] fileIndexes = new int[1000];
         private frmOptions options;
         private String deviceSerial;
         /// <summary>
@@ -71,7 +71,7 @@ namespace GS2Downloader
                     if (device.OpenByDescription("Gamma Surveyor II") == FTDI.FT_STATUS.FT_OK)
                     {
                         device.SetBaudRate(115200);
-                        device.SetDataCharacteristics(8, (byte)0, (byte)0);
+                        device.SetDataCharacteristics(8, 0, 0);
                         device.SetFlowControl(0, 0x11, 0x13);
                         device.SetTimeouts(3000, 0);
                         deviceConnected = true;
@@ -149,10 +149,10 @@ namespace GS2Downloader
         /** list contained in first tab **/
         private void ShowFilesInList()
         {
-            // The call fills fileCount and filein. filein[i] is the value DeleteFiles passes to
-            // DeleteFile for list item i.
-            File[] fileinfo1 = spectrometer.GetFileHeaders(device, ref fileCount, ref filein, deviceGS2K);
-            // Both lists are cleared first, so FileList[i] matches fileinfo1[i] and a device
+            // The call fills fileCount and fileIndexes. fileIndexes[i] is the value DeleteFiles
+            // passes to DeleteFile for list item i.
+            File[] fileHeaders = spectrometer.GetFileHeaders(device, ref fileCount, ref fileIndexes, deviceGS2K);
+            // Both lists are cleared first, so FileList[i] matches fileHeaders[i] and a device
             // with no files shows none.
             FileList.Clear();
             listOfFiles.Items.Clear();
@@ -160,7 +160,7 @@ namespace GS2Downloader
                 return;
             for (int i = 0; i < fileCount; i++)
             {
-                FileList.Add(fileinfo1[i]);
+                FileList.Add(fileHeaders[i]);
                 string title = FileList[i].GetFilename();
 
                 // The high nibble of the type is the kind: 0x00 spectrum and assay, 0x10 dose
@@ -255,12 +255,12 @@ namespace GS2Downloader
                     filelist[fileIndex].AddDataPoint(spectrometer.GetDataPoint(device,
                                         filelist[fileIndex].GetDataAddress(),
                                         (byte)(filelist[fileIndex].GetMeasType() & 0xF0),
-                                        (int)(filelist[fileIndex].GetMeasTime()),deviceGS2K));
+                                        filelist[fileIndex].GetMeasTime(),deviceGS2K));
                     while (filelist[fileIndex].GetNextDataAddr() != 0)
                         filelist[fileIndex].AddDataPoint(spectrometer.GetDataPoint(device,
                                             filelist[fileIndex].GetNextDataAddr(),
                                             (byte)(filelist[fileIndex].GetMeasType() & 0xF0),
-                                            (int)(filelist[fileIndex].GetMeasTime()),deviceGS2K));
+                                            filelist[fileIndex].GetMeasTime(),deviceGS2K));
                 }
         }
 
@@ -581,8 +581,7 @@ namespace GS2Downloader
                         // The UTM conversion runs before the empty check. Its result is written
                         // only when at least one of the two coordinate strings is non-empty;
                         // otherwise empty cells keep the column count.
-                        double[] utmcoords=new double[2];
-                        utmcoords = utm.LatLon_To_UTM(utm.LatLon_To_Deg(data[i].GPS_Latitude_external, deviceGS2K), utm.LatLon_To_Deg(data[i].GPS_Longitude_external, deviceGS2K));
+                        double[] utmcoords = utm.LatLon_To_UTM(utm.LatLon_To_Deg(data[i].GPS_Latitude_external, deviceGS2K), utm.LatLon_To_Deg(data[i].GPS_Longitude_external, deviceGS2K));
                         if (data[i].GPS_Latitude_external + data[i].GPS_Longitude_external != "")
                             sw.Write("\t" + utmcoords[0].ToString("0.##", ni) + "\t" + utmcoords[1].ToString("0.##", ni) + "\t");
                         else
@@ -824,8 +823,8 @@ namespace GS2Downloader
         }
 
         /// <summary>
-        /// Deletes the checked files in list order using filein, and stops at the first failure.
-        /// Files deleted before that point stay deleted. The caller reloads the list from the
+        /// Deletes the checked files in list order using fileIndexes, and stops at the first
+        /// failure. Files deleted before that point stay deleted. The caller reloads the list from the
         /// device afterwards.
         /// </summary>
         private void DeleteFiles()
@@ -834,7 +833,7 @@ namespace GS2Downloader
             progressBar1.Value = 0;
             for (int j = 0; j < listOfFiles.CheckedIndices.Count; j++)
             {
-                if (!spectrometer.DeleteFile(device, filein[listOfFiles.CheckedIndices[j]]))
+                if (!spectrometer.DeleteFile(device, fileIndexes[listOfFiles.CheckedIndices[j]]))
                 {
                     MessageBox.Show("Error deleting files", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return;
@@ -862,7 +861,7 @@ namespace GS2Downloader
                     if (device.OpenByDescription("Gamma Surveyor II") == FTDI.FT_STATUS.FT_OK)
                     {
                         device.SetBaudRate(115200);
-                        device.SetDataCharacteristics(8, (byte)0, (byte)0);
+                        device.SetDataCharacteristics(8, 0, 0);
                         device.SetFlowControl(0, 0x11, 0x13);
                         device.SetTimeouts(3000, 0);
                         deviceConnected = true;
@@ -904,7 +903,7 @@ namespace GS2Downloader
             ShowFileDetails(listOfFiles.SelectedIndex);
         }
 
-        private void btnDownloadAll_Click(object sender, EventArgs e)
+        private void btnSelectAll_Click(object sender, EventArgs e)
         {
             for (int j = 0; j < listOfFiles.Items.Count; j++)
                 listOfFiles.SetItemChecked(j, true);
@@ -939,7 +938,7 @@ namespace GS2Downloader
             btnDownloadSelected.Enabled = connected;
             btnSelectAll.Enabled = connected;
             btnDeleteSelected.Enabled = connected;
-            btnSelectNonel.Enabled = connected;
+            btnSelectNone.Enabled = connected;
             btnRunSV.Enabled = connected;
         }
 
@@ -948,7 +947,7 @@ namespace GS2Downloader
             btnDownloadSelected.Enabled = !downloading;
             btnSelectAll.Enabled = !downloading;
             btnDeleteSelected.Enabled = !downloading;
-            btnSelectNonel.Enabled = !downloading;
+            btnSelectNone.Enabled = !downloading;
             btnDirectoryChange.Enabled = !downloading;
             listOfFiles.Enabled = !downloading;
             tbDirectory.Enabled = !downloading;
@@ -965,8 +964,8 @@ namespace GS2Downloader
                 {
                     DeleteFiles();
 
-                    // The list is reloaded from the device so list indices and filein match what
-                    // remains.
+                    // The list is reloaded from the device so list indices and fileIndexes match
+                    // what remains.
                     FileList.Clear();
                     listOfFiles.Items.Clear();
                     ShowFilesInList();
@@ -980,7 +979,7 @@ namespace GS2Downloader
             }
         }
 
-        private void btnDeleteAll_Click(object sender, EventArgs e)
+        private void btnSelectNone_Click(object sender, EventArgs e)
         {
             for (int j = 0; j < listOfFiles.Items.Count; j++)
                 listOfFiles.SetItemChecked(j, false);
@@ -1015,7 +1014,7 @@ namespace GS2Downloader
             // erases the device, writes every 256-byte page from 0x80000 that ContainsData
             // reports, and reads each one back. On success it powers the device off and closes the
             // form; any cancel or failure returns early.
-            byte[] data=new byte[64];
+            byte[] data;
             
             bool externalProbeConnected = false;
             lblUpgradeStatus.Text = "Connecting...";
@@ -1039,7 +1038,7 @@ namespace GS2Downloader
                         return;
                     lblUpgradeStatus.Text = "Connecting to probe...";
                     Application.DoEvents();
-                    if (spectrometer.ExternalPRobeBootloaderStart(device) == false)
+                    if (spectrometer.ExternalProbeBootloaderStart(device) == false)
                     {
                         MessageBox.Show("Probe does not support firmware upgrade\nor firmware upgrade failed", "Firmware upgrade failed", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         return;
@@ -1047,7 +1046,7 @@ namespace GS2Downloader
                 }
                 else
                 {
-                    if (spectrometer.ExternalPRobeBootloaderStart(device))
+                    if (spectrometer.ExternalProbeBootloaderStart(device))
                     {
                         if (MessageBox.Show("Are you sure you want to upload a new combined probe firmware?", "Upgrade firmware", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.No)
                             return;
@@ -1560,7 +1559,7 @@ namespace GS2Downloader
             btnDirectoryChange_Click_1(sender, e);
         }
 
-        private void prioToolStripMenuItem_Click(object sender, EventArgs e)
+        private void programOptionsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The dialog is refilled from settings each time, so Cancel discards edits; settings
             // are saved only on OK. nSv is always the complement of nGy.
@@ -1590,7 +1589,7 @@ namespace GS2Downloader
 
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void btnRunSV_Click(object sender, EventArgs e)
         {
             try
             {

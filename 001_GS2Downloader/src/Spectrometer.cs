@@ -28,10 +28,10 @@ namespace GS2Downloader
                 System.Threading.Thread.Sleep(200);
                 device.Read(buffer, 8, ref bytecount);
 
-                if (buffer[0] != (byte)0xA0) return "";
+                if (buffer[0] != 0xA0) return "";
                 // Bytes 3..6 form a big-endian 32-bit serial shown in hex, e.g. 00 01 E2 40 gives
                 // "1E240".
-                return ((((((int)buffer[3]) * 256 + (int)buffer[4]) * 256 + (int)buffer[5])*256+(int)buffer[6])).ToString("X");
+                return (((buffer[3] * 256 + buffer[4]) * 256 + buffer[5])*256+buffer[6]).ToString("X");
 
             }
 
@@ -61,7 +61,7 @@ namespace GS2Downloader
                 if (rxlen > 4) device.Read(buffer, rxlen, ref bytecount);
                 else return "";
 
-                if (buffer[0] != (byte)0xA2) return "";
+                if (buffer[0] != 0xA2) return "";
 
                 str = "";
                 // The version text sits between the 3-byte header and the trailing check byte, so
@@ -107,7 +107,7 @@ namespace GS2Downloader
                 if (rxlen >= 4) device.Read(buffer, rxlen, ref bytecount);
                 else return false;
 
-                if (buffer[0] != (byte)0xA3) return false;
+                if (buffer[0] != 0xA3) return false;
                 return true;
             }
 
@@ -130,15 +130,15 @@ namespace GS2Downloader
                 if (!is_deviceGS2K)
                 {
                     device.Read(buffer, 8, ref bytecount);
-                    if (buffer[0] != (byte)0xE0) return int.MaxValue;
+                    if (buffer[0] != 0xE0) return int.MaxValue;
                     // The four count bytes are summed as two big-endian 16-bit values, e.g. 00 03
                     // 00 02 gives 3 + 2 = 5 files.
-                    return (((buffer[3]&(int)0xff) * 256) + (buffer[4]&(int)0xff) + (buffer[5]&(int)0xff) * 256 + (buffer[6]&(int)0xff));
+                    return (((buffer[3]&0xff) * 256) + (buffer[4]&0xff) + (buffer[5]&0xff) * 256 + (buffer[6]&0xff));
                 }
                 else
                 {
                     device.Read(buffer, 10, ref bytecount);
-                    if (buffer[0] != (byte)0xE0) return int.MaxValue;
+                    if (buffer[0] != 0xE0) return int.MaxValue;
                     // GS2K replies carry three 16-bit counts, all added together into one total.
                     return (buffer[3]&0xff) * 256 + (buffer[4]&0xff) + (buffer[5]&0xff) * 256 + (buffer[6]&0xff) + (buffer[7]&0xff) * 256 + (buffer[8]&0xff);
                 }
@@ -163,7 +163,7 @@ namespace GS2Downloader
                 System.Threading.Thread.Sleep(500);
 
                 device.Read(buffer, 3, ref bytecount);
-                if (buffer[0] != (byte)0xE1) return int.MaxValue;
+                if (buffer[0] != 0xE1) return int.MaxValue;
 
                 len = ((UInt32)buffer[1]) * 256 + ((UInt32)buffer[2]);
                 if (len + 1 > (UInt32)buffer.Length) return int.MaxValue;
@@ -176,7 +176,7 @@ namespace GS2Downloader
                 // len/2, so a caller may see a count larger than what was filled.
                 for (int i = 0; i < len / 2 && i < indexes.Length; i++)
                 {
-                    indexes[i] = (int)(buffer[i * 2]*256+buffer[i*2+1]);
+                    indexes[i] = buffer[i * 2]*256+buffer[i*2+1];
                 }
                 // Reports len/2 even when more indexes were sent than fit in the caller's array.
                 return ((int)len) / 2;
@@ -217,7 +217,7 @@ namespace GS2Downloader
             System.Threading.Thread.Sleep(200);
 
             device.Read(buffer, 3, ref bytecount);
-            if (buffer[0] != (byte)0xE6) return null;
+            if (buffer[0] != 0xE6) return null;
 
             len = ((UInt32)buffer[1])*256 + ((UInt32)buffer[2]);
             if (len + 1 > (UInt32)buffer.Length) return null;
@@ -272,7 +272,7 @@ namespace GS2Downloader
                 System.Threading.Thread.Sleep(200);
 
                 device.Read(buffer, 3, ref bytecount);
-                if (buffer[0] != (byte)0xE2) return null;
+                if (buffer[0] != 0xE2) return null;
 
                 byte length = buffer[2];
 
@@ -341,8 +341,7 @@ namespace GS2Downloader
             if (data[index] == 0)
                 return "";
 
-            string result = "";
-            result = encoding.GetString(data, index, count);
+            string result = encoding.GetString(data, index, count);
             // The device encodes the degree sign as 0x7F.
             result = result.Replace('\x7f', '°');
             // The field must contain a zero terminator within count bytes; otherwise IndexOf
@@ -502,7 +501,7 @@ namespace GS2Downloader
                 System.Threading.Thread.Sleep(200);
 
                 device.Read(buffer, 3, ref bytecount);
-                if (buffer[0] != (byte)0xE3) return null;
+                if (buffer[0] != 0xE3) return null;
 
 
                 UInt32 len = (((UInt32)buffer[1]) * 256 + (UInt32)buffer[2]);
@@ -640,9 +639,9 @@ namespace GS2Downloader
                 System.Threading.Thread.Sleep(200);
 
                 device.Read(buffer, 5, ref bytecount);
-                if (buffer[0] != (byte)0xE4) return false;
+                if (buffer[0] != 0xE4) return false;
                 // Byte 3 of the reply is the status; only 0 counts as success.
-                if (buffer[3] != (byte)0x00) return false;
+                if (buffer[3] != 0x00) return false;
 
                 return true;
             }
@@ -675,7 +674,7 @@ namespace GS2Downloader
                 return 1;
             }
 
-            if (buffer[3] != (byte)0x00) return 1;
+            if (buffer[3] != 0x00) return 1;
 
             return 0;
         }
@@ -777,8 +776,8 @@ namespace GS2Downloader
                 device.Write(buffer, 4, ref bytecount);
                 device.Read(buffer, 5, ref bytecount);
 
-                if (buffer[0] != (byte)0xE5) return false;
-                if (buffer[3] != (byte)0x00) return false;
+                if (buffer[0] != 0xE5) return false;
+                if (buffer[3] != 0x00) return false;
 
                 return true;
             }
@@ -799,7 +798,7 @@ namespace GS2Downloader
             device.Write(buffer, 4, ref bytecount);
             device.Read(buffer, 5, ref bytecount);
 
-            if (buffer[3] != (byte)0x00) return false;
+            if (buffer[3] != 0x00) return false;
             return true;
         }
 
@@ -816,9 +815,9 @@ namespace GS2Downloader
                 device.Write(buffer, 4, ref bytecount);
                 device.Read(buffer, 5, ref bytecount);
 
-                if (buffer[0] != (byte)0xF2) return false;
+                if (buffer[0] != 0xF2) return false;
                 // A nonzero status byte means a probe is connected.
-                if (buffer[3] == (byte)0x00) return false;
+                if (buffer[3] == 0x00) return false;
 
                 return true;
             }
@@ -826,7 +825,7 @@ namespace GS2Downloader
             return false;
         }
 
-        public bool ExternalPRobeBootloaderStart(FTDI device)
+        public bool ExternalProbeBootloaderStart(FTDI device)
         {
             UInt32 bytecount = 0;
             Byte[] buffer = new Byte[10];
@@ -841,7 +840,7 @@ namespace GS2Downloader
                 catch(System.Exception) { return false; }
                 // Success is judged from the reply opcode only; a short or missing reply returns
                 // false.
-                if (buffer[0] == (byte)0xF0) return true;
+                if (buffer[0] == 0xF0) return true;
 
             }
 
