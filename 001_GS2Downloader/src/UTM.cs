@@ -20,7 +20,7 @@ namespace GS2Downloader {
         /// <summary>
         /// Inverse flattening (1/f) per ellipsoid, in the same order as ellipsoid_a.
         /// </summary>
-        private double[] ellipsoid__f = new double[] {299.3249646,298.249997276158 ,298.25 ,298.257 ,299.1528128,  
+        private double[] ellipsoid_inv_f = new double[] {299.3249646,298.249997276158 ,298.25 ,298.257 ,299.1528128,  
 	                    299.1528128,299.1528 , 	           
                         294.260676369265, 294.978698213898  ,	
                         294.978697164675 ,293.465  ,	
@@ -128,12 +128,12 @@ namespace GS2Downloader {
             double[] utm_coords;
             utm_coords = new double[] { -1, -1 };
 
-            // Ellipsoid_Name_index selects matching entries in ellipsoid_a and ellipsoid__f, so
+            // Ellipsoid_Name_index selects matching entries in ellipsoid_a and ellipsoid_inv_f, so
             // both arrays must stay in the same order and the index must lie within them.
             double a = ellipsoid_a[Ellipsoid_Name_index];
 
             /* convert flattening to eccentricity squared */
-            double f = 1 / ellipsoid__f[Ellipsoid_Name_index];      /* flattening factor */
+            double f = 1 / ellipsoid_inv_f[Ellipsoid_Name_index];      /* flattening factor */
             // Eccentricity squared from flattening, e.g. WGS84 f = 1/298.257 gives about 0.00669.
             double ff = f * (2 - f);
 

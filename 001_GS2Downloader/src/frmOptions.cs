@@ -9,7 +9,7 @@ namespace GS2Downloader
     public partial class frmOptions : Form
     {
         /// <summary>
-        /// The ellipsoids in the order of UTM's ellipsoid_a and ellipsoid__f, so an item's index
+        /// The ellipsoids in the order of UTM's ellipsoid_a and ellipsoid_inv_f, so an item's index
         /// is UTM's Ellipsoid_Name_index.
         /// </summary>
         private static readonly string[] ellipsoids = new string[] {
