@@ -16,7 +16,7 @@ using Xunit;
 static class Ui
 {
     const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-    public static readonly string Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_GS2Downloader/stubs"));
+    public static readonly string Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../GS2Downloader/stubs"));
 
     /// <summary>
     /// Texts of the dialogs answered so far: a message box's message, else the form's title.
